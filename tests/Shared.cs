@@ -1,0 +1,32 @@
+using System.IO;
+using Example;
+using UnityEngine;
+using Xunit;
+
+// Harmony's patches and the plugin's caches are per process: the tests share one loaded plugin
+// and run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests;
+
+internal static class Shared
+{
+    internal const string ConfigPath = "BepInEx/config/com.prirotra.fishtracker.cfg";
+
+    internal static GameObject Loader;
+
+    static Shared()
+    {
+        // Each run starts from the defaults.
+        if (File.Exists(ConfigPath))
+        {
+            File.Delete(ConfigPath);
+        }
+
+        Loader = Host.LoadPlugin();
+    }
+
+    internal static void Load()
+    {
+    }
+}
