@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using FishTracker;
 using UnityEngine;
 
@@ -6,11 +8,80 @@ namespace Example;
 // The host's part: what the mod loader and the game do around the plugin.
 public static class Host
 {
+    public static GameObject Worm;
+    public static GameObject Frost;
+    public static GameObject Wood;
+    public static GameObject Perch;
+    public static GameObject Pike;
+    public static GameObject Tetra;
+    public static Player Player;
+
     // As the loader does: a GameObject with the plugin added, whose Awake then runs.
     public static GameObject LoadPlugin()
     {
         GameObject loader = new GameObject("BepInEx_Manager");
         loader.AddComponent<FishTrackerPlugin>();
         return loader;
+    }
+
+    // The game's data as it loads: words, items, fish, ObjectDB and the Fisherman achievement.
+    public static void BuildWorld()
+    {
+        Localization.instance = new Localization();
+        Localization.instance.AddWord("achievement_grindfish", "Fisherman");
+        Worm = Item("BaitWorm", "bait_worm", "Worm Fishing Bait");
+        Frost = Item("BaitFrost", "bait_frost", "Frost Bait");
+        Wood = Item("Wood", "wood", "Wood");
+        Perch = Fish("Fish1", "perch", "Perch", (Worm, 1f));
+        Pike = Fish("Fish2", "pike", "Pike", (Worm, 0.5f));
+        Tetra = Fish("Fish4_cave", "tetra", "Tetra", (Frost, 1f));
+        List<GameObject> items = new List<GameObject> { Worm, Frost, Wood, Perch, Pike, Tetra };
+
+        GameObject db = new GameObject("ObjectDB");
+        db.SetActive(false);
+        db.AddComponent<ObjectDB>().m_items.AddRange(items);
+        db.SetActive(true);
+
+        Achievement fisherman = new Achievement { m_id = "GrindFish", m_name = "$achievement_grindfish" };
+        fisherman.m_pickableTriggers.AddRange(items.Select(i => i.GetComponent<Fish>()).Where(f => f != null)
+            .Select(f => new Achievement.DictStatRequirement { m_stat = f.m_name }));
+        Achievements.m_instance = new Achievements();
+        Achievements.m_instance.m_achievementLists.Add(new AchievementList { m_achievements = { fisherman } });
+        NewGame();
+    }
+
+    // A game with a new profile, where the perch is already caught, and a new local player.
+    public static void NewGame()
+    {
+        Game.instance = new Game(new PlayerProfile());
+        Game.instance.GetPlayerProfile().IncrementStatPickable("$animal_perch", 1f);
+        Player = new GameObject("Player").AddComponent<Player>();
+        Player.m_localPlayer = Player;
+    }
+
+    // The tooltip as the game asks for it.
+    public static string Tooltip(GameObject item)
+    {
+        return ItemDrop.ItemData.GetTooltip(item.GetComponent<ItemDrop>().m_itemData, 1, false, 0f, -1, false);
+    }
+
+    private static GameObject Item(string prefab, string token, string text)
+    {
+        Localization.instance.AddWord("item_" + token, text);
+        GameObject go = new GameObject(prefab);
+        ItemDrop.ItemData.SharedData shared = go.AddComponent<ItemDrop>().m_itemData.m_shared;
+        shared.m_name = "$item_" + token;
+        shared.m_description = "A " + text + ".";
+        return go;
+    }
+
+    private static GameObject Fish(string prefab, string token, string text, params (GameObject bait, float chance)[] baits)
+    {
+        GameObject go = Item(prefab, token, text);
+        Fish fish = go.AddComponent<Fish>();
+        fish.m_name = "$animal_" + token;
+        Localization.instance.AddWord("animal_" + token, text);
+        fish.m_baits.AddRange(baits.Select(b => new Fish.BaitSetting { m_bait = b.bait.GetComponent<ItemDrop>(), m_chance = b.chance }));
+        return go;
     }
 }

@@ -24,6 +24,7 @@ internal static class Shared
         }
 
         Loader = Host.LoadPlugin();
+        Host.BuildWorld();
     }
 
     internal static void Load()
