@@ -37,10 +37,27 @@ public static class Host
         Tetra = Fish("Fish4_cave", "tetra", "Tetra", (Frost, 1f));
         List<GameObject> items = new List<GameObject> { Worm, Frost, Wood, Perch, Pike, Tetra };
 
+        // The world: dry land below x = 0, then a lake 1 m deep, 2 m deep from x = 6 on; the
+        // biome changes every 100 m along z.
+        ZoneSystem.instance = new ZoneSystem(p => p.x < 0f ? 32f : p.x < 6f ? 29f : 28f);
+        WorldGenerator.instance = new WorldGenerator(p => p.z < 100f ? Heightmap.Biome.Meadows
+            : p.z < 200f ? Heightmap.Biome.BlackForest : p.z < 300f ? Heightmap.Biome.Mountain : Heightmap.Biome.DeepNorth);
+        new GameObject("Spawners").AddComponent<SpawnSystemList>().m_spawners.AddRange(new[]
+        {
+            Spawn(Perch, Heightmap.Biome.Meadows | Heightmap.Biome.BlackForest, true),
+            Spawn(Pike, Heightmap.Biome.BlackForest, true),
+            Spawn(Pike, Heightmap.Biome.Meadows, false),
+            Spawn(Tetra, Heightmap.Biome.Mountain, true)
+        });
+
         GameObject db = new GameObject("ObjectDB");
         db.SetActive(false);
         db.AddComponent<ObjectDB>().m_items.AddRange(items);
         db.SetActive(true);
+        GameObject scene = new GameObject("ZNetScene");
+        scene.SetActive(false);
+        scene.AddComponent<ZNetScene>().m_prefabs.AddRange(items);
+        scene.SetActive(true);
 
         Achievement fisherman = new Achievement { m_id = "GrindFish", m_name = "$achievement_grindfish" };
         fisherman.m_pickableTriggers.AddRange(items.Select(i => i.GetComponent<Fish>()).Where(f => f != null)
@@ -63,6 +80,34 @@ public static class Host
     public static string Tooltip(GameObject item)
     {
         return ItemDrop.ItemData.GetTooltip(item.GetComponent<ItemDrop>().m_itemData, 1, false, 0f, -1, false);
+    }
+
+    // Puts a stack of an ObjectDB item into the inventory.
+    public static ItemDrop.ItemData Give(Humanoid to, string prefab, int stack)
+    {
+        ItemDrop.ItemData item = new ItemDrop.ItemData { m_shared = ObjectDB.instance.GetItemPrefab(prefab).GetComponent<ItemDrop>().m_itemData.m_shared, m_stack = stack };
+        to.GetInventory().AddItem(item);
+        return item;
+    }
+
+    // Stands on the ground at x, z, facing along +x.
+    public static void Stand(Humanoid who, float x, float z)
+    {
+        who.transform.position = new Vector3(x, ZoneSystem.instance.GetGroundHeight(new Vector3(x, 0f, z)), z);
+        who.transform.forward = new Vector3(1f, 0f, 0f);
+    }
+
+    // Uses the item as the game's inventory does, giving the fish that this spawned.
+    public static List<Fish> Use(Humanoid user, ItemDrop.ItemData item)
+    {
+        Fish[] before = Resources.FindObjectsOfTypeAll<Fish>();
+        user.UseItem(user.GetInventory(), item, true);
+        return Resources.FindObjectsOfTypeAll<Fish>().Except(before).ToList();
+    }
+
+    private static SpawnSystem.SpawnData Spawn(GameObject prefab, Heightmap.Biome biome, bool enabled)
+    {
+        return new SpawnSystem.SpawnData { m_prefab = prefab, m_biome = biome, m_enabled = enabled };
     }
 
     private static GameObject Item(string prefab, string token, string text)

@@ -29,5 +29,31 @@ FishTrackerPlugin.HideUnknownFish.Value = true;
 ShowTooltips();
 FishTrackerPlugin.HideUnknownFish.Value = false;
 
+Console.WriteLine("\n== Chum in ObjectDB (and in ZNetScene's prefabs)");
+foreach (Recipe recipe in ObjectDB.instance.m_recipes)
+{
+    ItemDrop.ItemData.SharedData shared = recipe.m_item.m_itemData.m_shared;
+    Console.WriteLine($"{recipe.m_item.gameObject.name} \"{shared.m_name}\" ({shared.m_itemType}, stacks to {shared.m_maxStackSize}): "
+        + $"{recipe.m_resources[0].m_amount} x {recipe.m_resources[0].m_resItem.gameObject.name} by hand; in ZNetScene: {ZNetScene.instance.m_prefabs.Contains(recipe.m_item.gameObject)}");
+}
+
+Console.WriteLine("\n== Throwing chum");
+ItemDrop.ItemData chum = Host.Give(Host.Player, "Chum_BaitWorm", 3);
+void Throw(string where, float x, float z)
+{
+    Host.Stand(Host.Player, x, z);
+    Console.WriteLine($"-- {where}, holding {Host.Player.GetInventory().CountItems(chum.m_shared.m_name)} {chum.m_shared.m_name}:");
+    foreach (Fish fish in Host.Use(Host.Player, chum))
+    {
+        Console.WriteLine($"   {fish.gameObject.name} ({fish.GetHoverName()}) level {fish.GetComponent<ItemDrop>().m_itemData.m_quality} at {fish.transform.position}");
+    }
+}
+
+Throw("Facing land", -30f, 50f);
+Throw("Facing the lake in the Meadows", -5f, 50f);
+Throw("Facing the lake in the Black Forest", -5f, 150f);
+Throw("Facing the lake in the Mountains", -5f, 250f);
+Console.WriteLine($"-- {Host.Player.GetInventory().CountItems(chum.m_shared.m_name)} left. The chum's tooltip:\n{Host.Tooltip(ObjectDB.instance.GetItemPrefab("Chum_BaitWorm"))}");
+
 Object.Destroy(loader);
 Console.WriteLine($"\nUnloaded, methods still patched: {Harmony.GetAllPatchedMethods().Count(m => Harmony.GetPatchInfo(m).Owners.Count > 0)}");

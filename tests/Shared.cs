@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Example;
 using UnityEngine;
@@ -29,5 +30,23 @@ internal static class Shared
 
     internal static void Load()
     {
+    }
+
+    // What the action printed, messages to the player among it.
+    internal static string Said(Action action)
+    {
+        TextWriter console = Console.Out;
+        StringWriter said = new StringWriter();
+        Console.SetOut(said);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+
+        return said.ToString();
     }
 }
