@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using FishTracker;
+using TMPro;
 using UnityEngine;
 
 namespace Example;
@@ -62,6 +63,7 @@ public static class Host
         Achievement fisherman = new Achievement { m_id = "GrindFish", m_name = "$achievement_grindfish" };
         fisherman.m_pickableTriggers.AddRange(items.Select(i => i.GetComponent<Fish>()).Where(f => f != null)
             .Select(f => new Achievement.DictStatRequirement { m_stat = f.m_name }));
+        new GameObject("Hud").AddComponent<Hud>();
         Achievements.m_instance = new Achievements();
         Achievements.m_instance.m_achievementLists.Add(new AchievementList { m_achievements = { fisherman } });
         NewGame();
@@ -103,6 +105,23 @@ public static class Host
         Fish[] before = Resources.FindObjectsOfTypeAll<Fish>();
         user.UseItem(user.GetInventory(), item, true);
         return Resources.FindObjectsOfTypeAll<Fish>().Except(before).ToList();
+    }
+
+    // The owner's rod casts a float that lands at x, z: on the water, or on higher ground.
+    public static FishingFloat Cast(Player owner, float x, float z)
+    {
+        FishingFloat cast = new GameObject("FishingFloat", typeof(ZNetView), typeof(FishingFloat)).GetComponent<FishingFloat>();
+        float ground = ZoneSystem.instance.GetGroundHeight(new Vector3(x, 0f, z));
+        cast.Setup(owner, new Vector3(x, Mathf.Max(ground, ZoneSystem.instance.m_waterLevel), z));
+        return cast;
+    }
+
+    // A frame, then the fishing indicator's text, or null while it is hidden.
+    public static string Indicator(float seconds)
+    {
+        Frame.Step(seconds);
+        TMP_Text label = Resources.FindObjectsOfTypeAll<TMP_Text>().Single(t => t.gameObject.name == "FishTracker_FishingIndicator");
+        return label.gameObject.activeSelf ? label.text : null;
     }
 
     private static SpawnSystem.SpawnData Spawn(GameObject prefab, Heightmap.Biome biome, bool enabled)

@@ -1,6 +1,7 @@
 // The start: loads the plugin as the mod loader does, sets up a small world of the game and plays
 // it, then destroys the plugin as the game does on quitting.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Example;
 using FishTracker;
@@ -55,5 +56,35 @@ Throw("Facing the lake in the Black Forest", -5f, 150f);
 Throw("Facing the lake in the Mountains", -5f, 250f);
 Console.WriteLine($"-- {Host.Player.GetInventory().CountItems(chum.m_shared.m_name)} left. The chum's tooltip:\n{Host.Tooltip(ObjectDB.instance.GetItemPrefab("Chum_BaitWorm"))}");
 
+Console.WriteLine("\n== Fishing, with HandCatchCounts on");
+FishTrackerPlugin.HandCatchCounts.Value = true;
+PlayerProfile.PlayerStats stats = Game.instance.GetPlayerProfile().m_playerStats[0];
+string Stats() => $"pike caught {stats.m_pickableStats.GetValueOrDefault("$animal_pike")}, Fishing {stats.m_stats.GetValueOrDefault(PlayerStatType.Fishing)}, "
+    + $"FishQuality3 {stats.m_stats.GetValueOrDefault(PlayerStatType.FishQuality3)}";
+Fish Hooked(FishingFloat cast, int level)
+{
+    GameObject pike = Object.Instantiate(Host.Pike, cast.transform.position, Quaternion.Euler(0f, 0f, 0f));
+    pike.GetComponent<ItemDrop>().SetQuality(level);
+    cast.Hook(pike.GetComponent<Fish>());
+    return pike.GetComponent<Fish>();
+}
+
+FishingFloat cast = Host.Cast(Host.Player, 10f, 50f);
+Console.WriteLine($"Float cast into the lake: {Host.Indicator(0.1f)}");
+cast.Nibble(Host.Pike.GetComponent<Fish>());
+Console.WriteLine($"A fish nibbles: {Host.Indicator(0.1f)}");
+Console.WriteLine($"Half a second later: {Host.Indicator(0.5f)}");
+Fish fish = Hooked(cast, 1);
+Console.WriteLine($"Hooked, calm: {Host.Indicator(0.1f)}");
+fish.Fight(1f);
+Console.WriteLine($"Fighting: {Host.Indicator(0.1f)}");
+Console.WriteLine($"Calm again: {Host.Indicator(1f)}");
+Console.WriteLine($"Before the rod's catch: {Stats()}");
+cast.Catch(fish);
+Console.WriteLine($"Rod catch, counted once: {Stats()}; indicator: {Host.Indicator(0.1f) ?? "hidden"}");
+cast = Host.Cast(Host.Player, 10f, 50f);
+Console.WriteLine($"Hand catch of a hooked level 3 pike, picked up: {Host.Player.Pickup(Hooked(cast, 3).gameObject)}; {Stats()}");
+
 Object.Destroy(loader);
+Frame.Step(0f);
 Console.WriteLine($"\nUnloaded, methods still patched: {Harmony.GetAllPatchedMethods().Count(m => Harmony.GetPatchInfo(m).Owners.Count > 0)}");

@@ -13,6 +13,7 @@ public class Object
 {
     // Every live object, for FindObjectsOfTypeAll and the frame step.
     internal static readonly List<Object> s_live = new List<Object>();
+    private static readonly List<Object> s_doomed = new List<Object>();
     private static readonly MethodInfo s_memberwiseClone =
         typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
     private bool m_destroyed;
@@ -51,7 +52,20 @@ public class Object
         return (T)(Object)copy;
     }
 
+    // As in the engine, an object goes at the end of the frame.
     public static void Destroy(Object obj)
+    {
+        s_doomed.Add(obj);
+    }
+
+    internal static void EndFrame()
+    {
+        List<Object> doomed = s_doomed.ToList();
+        s_doomed.Clear();
+        doomed.ForEach(DestroyNow);
+    }
+
+    private static void DestroyNow(Object obj)
     {
         if (obj == null)
         {
@@ -62,13 +76,10 @@ public class Object
         {
             foreach (Transform child in go.transform.m_children.ToList())
             {
-                Destroy(child.gameObject);
+                DestroyNow(child.gameObject);
             }
 
-            foreach (Component component in go.m_components.ToList())
-            {
-                Destroy(component);
-            }
+            go.m_components.ToList().ForEach(DestroyNow);
         }
         else if (obj is MonoBehaviour behaviour && behaviour.m_awake)
         {
@@ -392,12 +403,13 @@ public static class Resources
     public static T[] FindObjectsOfTypeAll<T>() where T : Object => Object.s_live.OfType<T>().ToArray();
 }
 
-// The engine's frame loop, which the host steps here: time moves on and each live, active,
-// awake behaviour gets its Update.
+// The engine's frame loop, which the host steps here: the objects destroyed in the last frame
+// go, time moves on and each live, active, awake behaviour gets its Update.
 public static class Frame
 {
     public static void Step(float seconds)
     {
+        Object.EndFrame();
         Time.time += seconds;
         foreach (MonoBehaviour behaviour in Object.s_live.OfType<MonoBehaviour>().ToList())
         {

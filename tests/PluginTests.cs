@@ -2,6 +2,7 @@ using System.IO;
 using Example;
 using FishTracker;
 using HarmonyLib;
+using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -21,6 +22,7 @@ public class PluginTests
         Assert.Contains("BaitPerChum = 5", File.ReadAllText(Shared.ConfigPath));
 
         Object.Destroy(Shared.Loader);
+        Frame.Step(0f);
         Assert.False(IsPatched());
 
         File.WriteAllText(Shared.ConfigPath, File.ReadAllText(Shared.ConfigPath)
