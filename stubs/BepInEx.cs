@@ -20,14 +20,11 @@ namespace BepInEx
         {
             this.GUID = GUID;
             this.Name = Name;
-            this.Version = Version;
         }
 
         public string GUID { get; }
 
         public string Name { get; }
-
-        public string Version { get; }
     }
 
     public abstract class BaseUnityPlugin : UnityEngine.MonoBehaviour

@@ -32,8 +32,7 @@ public class ItemDrop : MonoBehaviour
         public enum ItemType
         {
             None,
-            Material,
-            Ammo
+            Material
         }
 
         [Serializable]

@@ -55,7 +55,6 @@ public class MessageHud
 {
     public enum MessageType
     {
-        TopLeft,
         Center
     }
 }
@@ -135,8 +134,7 @@ public class Achievement
     public enum Difficulty
     {
         Normal,
-        Hard,
-        VeryHard
+        Hard
     }
 
     public class DictStatRequirement

@@ -244,11 +244,7 @@ public class Component : Object
     public T GetComponent<T>() => m_gameObject.GetComponent<T>();
 }
 
-public class Behaviour : Component
-{
-}
-
-public class MonoBehaviour : Behaviour
+public class MonoBehaviour : Component
 {
     internal bool m_awake;
 

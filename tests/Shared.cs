@@ -28,6 +28,7 @@ internal static class Shared
         Host.BuildWorld();
     }
 
+    // The first call loads the plugin and builds the world, through the static constructor.
     internal static void Load()
     {
     }
