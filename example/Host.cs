@@ -116,6 +116,15 @@ public static class Host
         return cast;
     }
 
+    // A fish of that prefab and level, hooked on the float.
+    public static Fish Hook(FishingFloat cast, GameObject prefab, int level)
+    {
+        Fish fish = Object.Instantiate(prefab, cast.transform.position, Quaternion.Euler(0f, 0f, 0f)).GetComponent<Fish>();
+        fish.GetComponent<ItemDrop>()?.SetQuality(level);
+        cast.Hook(fish);
+        return fish;
+    }
+
     // A frame, then the fishing indicator's text, or null while it is hidden.
     public static string Indicator(float seconds)
     {

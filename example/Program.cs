@@ -61,20 +61,13 @@ FishTrackerPlugin.HandCatchCounts.Value = true;
 PlayerProfile.PlayerStats stats = Game.instance.GetPlayerProfile().m_playerStats[0];
 string Stats() => $"pike caught {stats.m_pickableStats.GetValueOrDefault("$animal_pike")}, Fishing {stats.m_stats.GetValueOrDefault(PlayerStatType.Fishing)}, "
     + $"FishQuality3 {stats.m_stats.GetValueOrDefault(PlayerStatType.FishQuality3)}";
-Fish Hooked(FishingFloat cast, int level)
-{
-    GameObject pike = Object.Instantiate(Host.Pike, cast.transform.position, Quaternion.Euler(0f, 0f, 0f));
-    pike.GetComponent<ItemDrop>().SetQuality(level);
-    cast.Hook(pike.GetComponent<Fish>());
-    return pike.GetComponent<Fish>();
-}
 
 FishingFloat cast = Host.Cast(Host.Player, 10f, 50f);
 Console.WriteLine($"Float cast into the lake: {Host.Indicator(0.1f)}");
 cast.Nibble(Host.Pike.GetComponent<Fish>());
 Console.WriteLine($"A fish nibbles: {Host.Indicator(0.1f)}");
 Console.WriteLine($"Half a second later: {Host.Indicator(0.5f)}");
-Fish fish = Hooked(cast, 1);
+Fish fish = Host.Hook(cast, Host.Pike, 1);
 Console.WriteLine($"Hooked, calm: {Host.Indicator(0.1f)}");
 fish.Fight(1f);
 Console.WriteLine($"Fighting: {Host.Indicator(0.1f)}");
@@ -83,7 +76,7 @@ Console.WriteLine($"Before the rod's catch: {Stats()}");
 cast.Catch(fish);
 Console.WriteLine($"Rod catch, counted once: {Stats()}; indicator: {Host.Indicator(0.1f) ?? "hidden"}");
 cast = Host.Cast(Host.Player, 10f, 50f);
-Console.WriteLine($"Hand catch of a hooked level 3 pike, picked up: {Host.Player.Pickup(Hooked(cast, 3).gameObject)}; {Stats()}");
+Console.WriteLine($"Hand catch of a hooked level 3 pike, picked up: {Host.Player.Pickup(Host.Hook(cast, Host.Pike, 3).gameObject)}; {Stats()}");
 
 Object.Destroy(loader);
 Frame.Step(0f);

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): only the types and members that src/ calls, with
 // the engine behaviour it relies on: Awake when a component wakes, Update on each frame step,
-// OnDestroy on Destroy, and Instantiate copying an object's serialized data.
+// OnDestroy when a destroyed object goes at the frame's end, and Instantiate copying an object's
+// serialized data.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -18,13 +18,7 @@ public class FishingTests
 
     private static PlayerProfile.PlayerStats Stats => Game.instance.GetPlayerProfile().m_playerStats[0];
 
-    private static Fish Hook(FishingFloat cast, int level, bool item = true)
-    {
-        GameObject go = item ? Object.Instantiate(Host.Pike, cast.transform.position, default) : new GameObject("Fish", typeof(Fish));
-        go.GetComponent<ItemDrop>()?.SetQuality(level);
-        cast.Hook(go.GetComponent<Fish>());
-        return go.GetComponent<Fish>();
-    }
+    private static Fish Hook(FishingFloat cast, int level) => Host.Hook(cast, Host.Pike, level);
 
     // Job 6: the label follows the local player's float in the water.
     [Fact]
@@ -77,7 +71,7 @@ public class FishingTests
         Assert.Equal(1f, Stats.m_pickableStats["$animal_pike"]);
         Assert.Equal(1f, Stats.m_stats[PlayerStatType.Fishing]);
 
-        Assert.False(Host.Player.Pickup(Hook(Host.Cast(Host.Player, 10f, 50f), 1, false).gameObject));
+        Assert.False(Host.Player.Pickup(Host.Hook(Host.Cast(Host.Player, 10f, 50f), new GameObject("NoItem", typeof(Fish)), 1).gameObject));
         Assert.True(Host.Player.Pickup(Object.Instantiate(Host.Pike, Vector3.zero, default)));
         Assert.True(new GameObject("Other").AddComponent<Humanoid>().Pickup(Hook(Host.Cast(Host.Player, 10f, 50f), 1).gameObject));
         FishTrackerPlugin.HandCatchCounts.Value = false;
