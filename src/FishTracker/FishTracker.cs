@@ -1,8 +1,4 @@
 using System.Collections.Generic;
-using BepInEx;
-using BepInEx.Configuration;
-using BepInEx.Logging;
-using HarmonyLib;
 using Prirotra.Shared;
 using UnityEngine;
 
