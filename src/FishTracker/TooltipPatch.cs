@@ -23,7 +23,7 @@ internal static class TooltipPatch
 
         string name = item.m_shared.m_name;
 
-        FishInfo? fish = FishData.ByItemName(name);
+        FishInfo fish = FishData.ByItemName(name);
         if (fish != null)
         {
             var sb = new StringBuilder(__result);
@@ -41,7 +41,7 @@ internal static class TooltipPatch
         }
 
         // Otherwise, treat it as bait and show which fish bite on it.
-        string? bait = Chum.BaitOf(name) ?? name;
+        string bait = Chum.BaitOf(name) ?? name;
         List<FishInfo> biters = FishData.BitersOf(bait);
         // Items that no fish bites on keep their tooltip unchanged.
         if (biters.Count == 0)
