@@ -5,5 +5,5 @@ internal static class PluginInfo
     /// <summary>
     /// Kept as a const so other code can embed the plugin version at compile time.
     /// </summary>
-    public const string Version = "1.1.0";
+    public const string Version = FishTrackerPlugin.ModVersion;
 }
