@@ -12,8 +12,8 @@ namespace Microsoft.CodeAnalysis
 namespace System.Runtime.CompilerServices
 {
     [AttributeUsage(AttributeTargets.Module, AllowMultiple = false, Inherited = false)]
-    internal sealed class RefSafetyRulesAttribute(int f) : Attribute
+    internal sealed class RefSafetyRulesAttribute(int version) : Attribute
     {
-        public int Version { get; } = f;
+        public int Version { get; } = version;
     }
 }
